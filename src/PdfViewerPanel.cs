@@ -46,17 +46,27 @@ namespace StageMonitor.Views
             _placeholder.Visibility = Visibility.Visible;
             _pageImage.Visibility   = Visibility.Collapsed;
 
-            // The file is read into memory off the UI thread and is not held open afterwards.
-            byte[] bytes = await Task.Run(() => File.ReadAllBytes(path));
-            _docStream?.Dispose();
-            _docStream = new MemoryStream(bytes);
+            try
+            {
+                // The file is read into memory off the UI thread and is not held open afterwards.
+                byte[] bytes = await Task.Run(() => File.ReadAllBytes(path));
+                _docStream?.Dispose();
+                _docStream = new MemoryStream(bytes);
 
-            _doc         = await PdfDocument.LoadFromStreamAsync(_docStream.AsRandomAccessStream());
-            // Start each new document at the first page, since it may have fewer pages than the
-            // last one.
-            _currentPage = 0;
+                _doc         = await PdfDocument.LoadFromStreamAsync(_docStream.AsRandomAccessStream());
+                // Start each new document at the first page, since it may have fewer pages than the
+                // last one.
+                _currentPage = 0;
 
-            await RenderPageAsync(0);
+                await RenderPageAsync(0);
+            }
+            catch
+            {
+                // A locked, corrupt or non-PDF file replaces "Loading…" instead of escaping the
+                // Loaded handler.
+                _placeholder.Text = "Could not load script";
+                return;
+            }
             UpdateNavState();
         }
 
@@ -68,9 +78,10 @@ namespace StageMonitor.Views
             index = Math.Clamp(index, 0, (int)_doc.PageCount - 1);
             if (index == _currentPage) return;
 
+            int shown = _currentPage;
             _currentPage = index;
             try { await RenderPageAsync(index); }
-            catch { /* non-fatal */ }
+            catch { _currentPage = shown; /* non-fatal: stay on the page still shown */ }
             UpdateNavState();
         }
 
@@ -80,7 +91,7 @@ namespace StageMonitor.Views
         {
             if (_doc == null) return;
 
-            PdfPage                 page   = _doc.GetPage((uint)index);
+            using PdfPage           page   = _doc.GetPage((uint)index);
             using InMemoryRandomAccessStream mem = new();
 
             // Only the width is set, and never below 1200 px, so an unmeasured panel (ActualWidth
