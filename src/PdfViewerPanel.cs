@@ -160,8 +160,7 @@ namespace StageMonitor.Views
             btn.OverridesDefaultStyle = true;
             btn.Cursor             = System.Windows.Input.Cursors.Hand;
 
-            ControlTemplate tmpl = BuildNavButtonTemplate();
-            btn.Template = tmpl;
+            btn.Template = BuildNavButtonTemplate();
             return btn;
         }
 
